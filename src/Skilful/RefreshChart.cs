@@ -1,0 +1,7 @@
+namespace Skilful
+{
+	/// <summary>
+	/// Takes no arguments, so handlers learn nothing about what changed.
+	/// </summary>
+	public delegate void RefreshChart();
+}
