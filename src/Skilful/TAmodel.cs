@@ -1216,7 +1216,7 @@ namespace Skilful
 
                     case STATUS_MDR_2_DOWN:
                         if ((dir == 0 && (R[0] - R[1]) < (a.d[3] - R[1])) || (dir > 0 && (R[0] - R[1]) > (a.d[4] - R[1])))
-                            status = MASK_EMPTY;	// прорыв точки
+                            status |= MASK_EMPTY;	// прорыв точки
                         else
                         {
                             // In wave 2, a bar that reaches R[1] again removes point 1 and steps
