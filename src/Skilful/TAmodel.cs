@@ -345,37 +345,36 @@ namespace Skilful
                     }
                 }
             }
-            // MASK_X13 is added for each of the d[2] and d[5] values of bar N[2] that falls
-            // strictly inside the d[2]..d[5] range of bar N[0]. X24 does the same for bars N[1]
-            // and N[3].
+            // MASK_X13 is set when a d[2] or d[5] value of bar N[2] falls strictly inside the
+            // d[2]..d[5] range of bar N[0]. X24 does the same for bars N[1] and N[3].
             if (map[N[0]].d[2] > map[N[0]].d[5])
             {
                 if (map[N[0]].d[2] > map[N[2]].d[2] && map[N[0]].d[5] < map[N[2]].d[2])
-                    status += MASK_X13;
+                    status |= MASK_X13;
                 if (map[N[0]].d[2] > map[N[2]].d[5] && map[N[0]].d[5] < map[N[2]].d[5])
-                    status += MASK_X13;
+                    status |= MASK_X13;
             }
             else
             {
                 if (map[N[0]].d[2] < map[N[2]].d[2] && map[N[0]].d[5] > map[N[2]].d[2])
-                    status += MASK_X13;
+                    status |= MASK_X13;
                 if (map[N[0]].d[2] < map[N[2]].d[5] && map[N[0]].d[5] > map[N[2]].d[5])
-                    status += MASK_X13;
+                    status |= MASK_X13;
             }
 
             if (map[N[1]].d[2] > map[N[1]].d[5])
             {
                 if (map[N[1]].d[2] > map[N[3]].d[2] && map[N[1]].d[5] < map[N[3]].d[2])
-                    status += MASK_X24;
+                    status |= MASK_X24;
                 if (map[N[1]].d[2] > map[N[3]].d[5] && map[N[1]].d[5] < map[N[3]].d[5])
-                    status += MASK_X24;
+                    status |= MASK_X24;
             }
             else
             {
                 if (map[N[1]].d[2] < map[N[3]].d[2] && map[N[1]].d[5] > map[N[3]].d[2])
-                    status += MASK_X24;
+                    status |= MASK_X24;
                 if (map[N[1]].d[2] < map[N[3]].d[5] && map[N[1]].d[5] > map[N[3]].d[5])
-                    status += MASK_X24;
+                    status |= MASK_X24;
             }
             return 1;
         }
