@@ -117,14 +117,6 @@ namespace Tests
             Assert.Equal(MASK_X24, model.status & (MASK_X13 | MASK_X24 | MASK_EMPTY));
 
             model = track(map, 19);
-            map[12].d[2] = 101.5m;
-            map[12].d[5] = 102;
-            map[16].d[2] = 120;
-            Assert.Equal(1, model.checkBars(ref map));
-            Assert.Equal(MASK_X13, model.status & (MASK_X13 | MASK_X24 | MASK_EMPTY));
-            map = series();
-
-            model = track(map, 19);
             model.N[1] = 6;
             Assert.Equal(0, model.checkBars(ref map));
             Assert.True((model.status & MASK_EMPTY) > 0);
@@ -134,6 +126,13 @@ namespace Tests
             Assert.Equal(0, model.checkBars(ref map));
             Assert.Equal(3, wave(model));
             Assert.Equal(0u, model.status & MASK_EMPTY);
+
+            model = track(map, 19);
+            map[12].d[2] = 101.5m;
+            map[12].d[5] = 102;
+            map[16].d[2] = 120;
+            Assert.Equal(1, model.checkBars(ref map));
+            Assert.Equal(MASK_X13, model.status & (MASK_X13 | MASK_X24 | MASK_EMPTY));
         }
 
         [Fact]
