@@ -130,8 +130,8 @@ namespace Tests
             Assert.Equal(4, grid.cellIndex);
             Assert.Equal(new object[]
             {
-                new object[] { 4, new PointF(133, -239) },
-                new object[] { 4, new PointF(-57, 0) },
+                new object[] { 4, new PointF(3f / 399, -1f / 239) },
+                new object[] { 4, new PointF(-7f / 399, 0) },
             }, plots);
         }
 

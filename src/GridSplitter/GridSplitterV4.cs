@@ -489,10 +489,10 @@ namespace GridSplitter
                         mouseDragDelta.X = e.X - mouseLastDownClickCoord.X;
                         mouseDragDelta.Y = e.Y - mouseLastDownClickCoord.Y;
                         mouseLastDownClickCoord = e.Location;
-                        // A zero step on an axis reports 0 instead of dividing by zero.
+                        // Each axis reports the step as a fraction of the middle cell, 0 for no step.
                         if (mouseDragDelta.X != 0)
                         {
-                            mouseArgs.mouseDragDelta.X = (float)(cell[4].Width / mouseDragDelta.X);
+                            mouseArgs.mouseDragDelta.X = (float)mouseDragDelta.X / cell[4].Width;
                         }
                         else
                         {
@@ -500,7 +500,7 @@ namespace GridSplitter
                         }
                         if (mouseDragDelta.Y != 0)
                         {
-                            mouseArgs.mouseDragDelta.Y = (float)(cell[4].Height / mouseDragDelta.Y);
+                            mouseArgs.mouseDragDelta.Y = (float)mouseDragDelta.Y / cell[4].Height;
                         }
                         else
                         {
@@ -671,6 +671,10 @@ namespace GridSplitter
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                gridPen.Dispose();
             }
             base.Dispose(disposing);
         }
