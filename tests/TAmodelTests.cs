@@ -168,7 +168,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FollowOnModelStartsFromPointThree()
+        public void FollowOnModelStartsFromPointThreeAndTracksWave5()
         {
             var map = series();
             var model = new TAmodel(track(map, 19), 2);
@@ -176,6 +176,24 @@ namespace Tests
             Assert.Equal(0u, model.status & MASK_CLOSED);
             Assert.Equal(new[] { 0, 16 }, new[] { model.N[0], model.N[1] });
             Assert.Equal(new[] { 100m, 122m, 122m }, new[] { model.R[0], model.R[1], model.R1 });
+
+            // The series mirrored at 120 falls from the high of bar 0. Bar 19 goes past point 3
+            // without reaching the trend line and asks for a new third point, and bar 20 goes lower.
+            map.Clear();
+            for (int i = 0; i < 19; i++)
+                map.Add(new Bar(i, 20240101 + i, 100000, 240 - rows[i, 0], 240 - rows[i, 2], 240 - rows[i, 1], 240 - rows[i, 3], 0, (int)(rows[i, 4] == HIGH ? LOW : rows[i, 4] == LOW ? HIGH : 0), 2, 0));
+            map.Add(new Bar(19, 20240120, 100000, 119, 120, 116, 116.5m, 0, 2, 2, 0));
+            map.Add(new Bar(20, 20240121, 100000, 116.5m, 119, 115, 115.5m, 0, LOW, 2, 0));
+            model = new TAmodel(map[0], 1, 2);
+            for (int i = 1; i <= 19; i++)
+                model.update(ref map, i, 0);
+            Assert.Equal(1, model.newModelFlag);
+            model = new TAmodel(model, 4);
+            model.update(ref map, 19, 0);
+            model.update(ref map, 20, 0);
+            Assert.Equal(5, wave(model));
+            Assert.Equal(20, model.N[5]);
+            Assert.Equal(115m, model.R[5]);
         }
 
         [Fact]

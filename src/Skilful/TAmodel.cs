@@ -872,7 +872,7 @@ namespace Skilful
                             {
                                 status |= MASK_CLOSED;
                                 getTargets();
-                                if (CT > N[1] && CT < N[3])	// если нарезка между 1-й и 4-й полуволнами, то пустая модель
+                                if (CT > N[1] && CT <= N[3])	// если нарезка между 1-й и 4-й полуволнами, то пустая модель
                                     status |= MASK_EMPTY;
                             }
                             else
@@ -1134,12 +1134,13 @@ namespace Skilful
                     rep[1] = toCopy.rep[5];
                     break;
             }
-            // R[5] restarts at 0 for an up model and at R[0] for a down model. These are the
+            // R[5] restarts at 0 when the direction bit is set, where update searches for highs,
+            // and at R[0] when it is clear, where update searches for lows. These are the
             // starting values the wave-5 extreme search in update compares against.
             if (repToCopy < 5)
             {
                 N[5] = 0;
-                if ((status & MASK_DIR_DOWN) == 0)
+                if ((status & MASK_DIR_DOWN) != 0)
                     R[5] = 0.0m;
                 else
                     R[5] = R[0];
